@@ -5,6 +5,8 @@ using System.Data;
 using NPOI.SS.Util;
 using NPOI.HSSF.UserModel;
 using System.Windows.Forms;
+using BorderStyle = NPOI.SS.UserModel.BorderStyle;
+using HorizontalAlignment = NPOI.SS.UserModel.HorizontalAlignment;
 
 namespace BRINEZA.Unility
 {
