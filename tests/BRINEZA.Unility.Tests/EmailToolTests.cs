@@ -1,0 +1,62 @@
+using System.Diagnostics;
+using System.Net.Sockets;
+using BRINEZA.Log;
+
+namespace BRINEZA.Unility.Tests
+{
+    public class EmailToolTests
+    {
+        private static string Python(string arguments)
+        {
+            var python = Process.Start(new ProcessStartInfo("/usr/bin/python3", arguments) { UseShellExecute = false, RedirectStandardOutput = true });
+            string output = python.StandardOutput.ReadToEnd();
+            python.WaitForExit();
+            return output;
+        }
+
+        [Fact]
+        public void SendTheEmail_DeliversOverPort25AndLogsAFailure()
+        {
+            string maildir = Path.Combine(Path.GetTempPath(), "mail-" + Guid.NewGuid().ToString("N"));
+            string attachment = Path.Combine(Path.GetTempPath(), "report-" + Guid.NewGuid().ToString("N") + ".txt");
+            File.WriteAllText(attachment, "attached");
+            var server = Process.Start(new ProcessStartInfo("/usr/bin/python3", "-m aiosmtpd -n -l 127.0.0.1:25 -c aiosmtpd.handlers.Mailbox \"" + maildir + "\"") { UseShellExecute = false });
+            try
+            {
+                for (int i = 0; i < 100; i++)
+                {
+                    try { new TcpClient("127.0.0.1", 25).Close(); break; } catch (SocketException) { Thread.Sleep(100); }
+                }
+
+                Assert.True(EmailTool.SendTheEmail("Daily report", "<b>all well</b>", "to@example.test", "localhost", "from@example.test", "secret", true, attachment, "cc@example.test"));
+
+                string received = Directory.GetFiles(Path.Combine(maildir, "new")).Single();
+                string[] parts = Python("-c \"import sys, email, email.policy; m = email.message_from_binary_file(open(sys.argv[1], 'rb'), policy=email.policy.default); "
+                    + "print(m['Subject']); print(m['X-RcptTo']); print(m['From']); print(m.get_body(('html',)).get_content().strip().lstrip('\\ufeff')); a = next(m.iter_attachments()); print(a.get_filename()); print(a.get_content())\" \"" + received + "\"").Split('\n');
+                Assert.Equal("“Dalsarel.example”提醒：[ Daily report ]", parts[0]);
+                Assert.Equal("to@example.test, cc@example.test", parts[1]);
+                Assert.Equal("from@example.test", parts[2]);
+                Assert.Equal("<b>all well</b>", parts[3]);
+                Assert.Equal(Path.GetFileName(attachment), parts[4]);
+                Assert.Equal("attached", parts[5]);
+
+                Assert.False(EmailTool.SendTheEmail("Failing", "body", "", "localhost", "from@example.test", "secret", false));
+                string log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log", DateTime.Now.ToString("yyyyMMdd") + ".log");
+                Assert.Contains("[ERROR] [邮件发送异常]", File.ReadAllText(log));
+            }
+            finally
+            {
+                server.Kill();
+            }
+        }
+
+        [Fact]
+        public void HtmlStr_AdminToUser_WrapsTheStateAndContent()
+        {
+            string html = EmailTool.HtmlStr_AdminToUser("Alarm", "<p>pump 2</p>");
+            Assert.StartsWith("<div class='emailtitle'", html);
+            Assert.Contains("<strong>[ Alarm ]</ strong >", html);
+            Assert.Contains("<p>pump 2</p>", html);
+        }
+    }
+}
