@@ -935,18 +935,18 @@ namespace BRINEZA.Unility
             for (int j = 0; j < count; j++)
             {
                 int pos = j;
-                //每一行递归比较，获得每一行中最小的一个系数
-                double max = guass[j, j];
+                //每一行递归比较，获得该列中绝对值最大的一个系数
+                double max = Math.Abs(guass[j, j]);
                 for (int i = j; i < count; i++)
                 {
-                    if (Math.Abs(guass[i, j]) < max)
+                    if (Math.Abs(guass[i, j]) > max)
                     {
-                        max = guass[i, j];
+                        max = Math.Abs(guass[i, j]);
                         pos = i;
                     }
                 }
 
-                //找出离对角线最近 且最小的那行
+                //找出该列绝对值最大的那行作为主元行
                 if (pos != j)
                 {
                     for (int k = j; k <= count; k++)
@@ -956,7 +956,7 @@ namespace BRINEZA.Unility
                         guass[j, k] = temp;
                     }
                 }
-                //消元 将剩下的行 最小的行都进行乘法倍数换算 例如 x,y;x`,y`两组数据含有同一个未知量 则进行乘法 获得相同系数的未知量 进行消元
+                //消元 将剩下的行都按主元行进行乘法倍数换算 例如 x,y;x`,y`两组数据含有同一个未知量 则进行乘法 获得相同系数的未知量 进行消元
                 for (int k = j + 1; k < count; k++)
                 {
                     double factor = guass[k, j] / guass[j, j];
@@ -994,7 +994,7 @@ namespace BRINEZA.Unility
 
             if (test.Rank < guass.Rank)
                 return null;
-            if (test.Rank < count - 1)
+            if (Enumerable.Range(0, count).Count(i => test[i, i] != 0) < count - 1)
             {
                 return null;
             }
