@@ -28,10 +28,10 @@ namespace System.Speech.Synthesis
 
         public VoiceInfo VoiceInfo { get; }
 
-        public bool Enabled { get; set; } = true;
+        public bool Enabled { get; } = true;
     }
 
-    public sealed class SpeechSynthesizer : IDisposable
+    public sealed class SpeechSynthesizer
     {
         private readonly object sync = new object();
         private readonly Queue<string> queue = new Queue<string>();
@@ -90,8 +90,6 @@ namespace System.Speech.Synthesis
                 player?.Stop();
             }
         }
-
-        public void Dispose() => SpeakAsyncCancelAll();
 
         private void SpeakQueue()
         {
