@@ -1,5 +1,4 @@
 using System.Data;
-using System.Diagnostics;
 using System.Windows.Forms;
 
 namespace BRINEZA.Unility.Tests
@@ -8,14 +7,6 @@ namespace BRINEZA.Unility.Tests
     public class DialogAndGridTests
     {
         private readonly DbcFileTool tool = new DbcFileTool();
-
-        private static string Xdotool(string arguments)
-        {
-            var xdotool = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true });
-            string output = xdotool.StandardOutput.ReadToEnd();
-            xdotool.WaitForExit();
-            return output;
-        }
 
         // title: a regular expression for xdotool, which matches ASCII only.
         private static T Answer<T>(Func<T> showDialog, string title, params string[] keystrokes)
@@ -28,13 +19,13 @@ namespace BRINEZA.Unility.Tests
             for (int i = 0; i < 100 && window == ""; i++)
             {
                 Thread.Sleep(100);
-                window = Xdotool("search --name \"" + title + "\"").Split('\n')[0];
+                window = Programs.Output("xdotool", "search --name \"" + title + "\"").Split('\n')[0];
             }
-            Xdotool("windowfocus --sync " + window);
+            Programs.Output("xdotool", "windowfocus --sync " + window);
             foreach (string keystroke in keystrokes)
             {
                 Thread.Sleep(300);
-                Xdotool(keystroke);
+                Programs.Output("xdotool", keystroke);
             }
             Assert.True(thread.Join(10000));
             return result;

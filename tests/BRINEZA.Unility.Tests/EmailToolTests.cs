@@ -6,14 +6,6 @@ namespace BRINEZA.Unility.Tests
 {
     public class EmailToolTests
     {
-        private static string Python(string arguments)
-        {
-            var python = Process.Start(new ProcessStartInfo("/usr/bin/python3", arguments) { UseShellExecute = false, RedirectStandardOutput = true });
-            string output = python.StandardOutput.ReadToEnd();
-            python.WaitForExit();
-            return output;
-        }
-
         [Fact]
         public void SendTheEmail_DeliversOverPort25AndLogsAFailure()
         {
@@ -31,7 +23,7 @@ namespace BRINEZA.Unility.Tests
                 Assert.True(EmailTool.SendTheEmail("Daily report", "<b>all well</b>", "to@example.test", "localhost", "from@example.test", "secret", true, attachment, "cc@example.test"));
 
                 string received = Directory.GetFiles(Path.Combine(maildir, "new")).Single();
-                string[] parts = Python("-c \"import sys, email, email.policy; m = email.message_from_binary_file(open(sys.argv[1], 'rb'), policy=email.policy.default); "
+                string[] parts = Programs.Output("/usr/bin/python3", "-c \"import sys, email, email.policy; m = email.message_from_binary_file(open(sys.argv[1], 'rb'), policy=email.policy.default); "
                     + "print(m['Subject']); print(m['X-RcptTo']); print(m['From']); print(m.get_body(('html',)).get_content().strip().lstrip('\\ufeff')); a = next(m.iter_attachments()); print(a.get_filename()); print(a.get_content())\" \"" + received + "\"").Split('\n');
                 Assert.Equal("“Dalsarel.example”提醒：[ Daily report ]", parts[0]);
                 Assert.Equal("to@example.test, cc@example.test", parts[1]);

@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 
@@ -11,9 +10,7 @@ namespace BRINEZA.Unility.Tests
         {
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
             bitmap.Save(path, ImageFormat.Png);
-            var zbar = Process.Start(new ProcessStartInfo("zbarimg", "--raw -q \"" + path + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
-            string text = zbar.StandardOutput.ReadToEnd().Trim();
-            zbar.WaitForExit();
+            string text = Programs.Output("zbarimg", "--raw -q \"" + path + "\"").Trim();
             File.Delete(path);
             return text;
         }

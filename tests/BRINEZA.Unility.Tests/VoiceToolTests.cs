@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using Newtonsoft.Json.Linq;
 
 namespace BRINEZA.Unility.Tests
@@ -7,14 +6,6 @@ namespace BRINEZA.Unility.Tests
     {
         // VoiceTool's own settings path: on Linux one file name holding a backslash.
         private static readonly string SettingsPath = AppDomain.CurrentDomain.BaseDirectory + "config\\SocketConfig.json";
-
-        private static string Espeak(string arguments)
-        {
-            var espeak = Process.Start(new ProcessStartInfo("espeak-ng", arguments) { UseShellExecute = false, RedirectStandardOutput = true });
-            string output = espeak.StandardOutput.ReadToEnd();
-            espeak.WaitForExit();
-            return output;
-        }
 
         [Fact]
         public void PlayString_RefusesAnUninstalledVoiceThenWritesDefaultSettings()
@@ -26,7 +17,7 @@ namespace BRINEZA.Unility.Tests
             Assert.True(VoiceTool.PlayString("hello"));
 
             var settings = JObject.Parse(File.ReadAllText(SettingsPath));
-            var voices = Espeak("--voices").Split('\n').Skip(1).Select(line => line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
+            var voices = Programs.Output("espeak-ng", "--voices").Split('\n').Skip(1).Select(line => line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
                 .Where(columns => columns.Length > 3).Select(columns => columns[3].Replace('_', ' ')).ToList();
             Assert.Contains("English (America)", voices);
             Assert.Equal(string.Join(",", voices), (string)settings["voicelist"]);
@@ -39,7 +30,7 @@ namespace BRINEZA.Unility.Tests
         public void PlayAudioFile_PlaysAWav()
         {
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav");
-            Espeak("-w \"" + path + "\" sound");
+            Programs.Output("espeak-ng", "-w \"" + path + "\" sound");
             Assert.True(File.Exists(path));
 
             Assert.True(VoiceTool.PlayAudioFile(path));
