@@ -50,7 +50,7 @@ namespace System.Speech.Synthesis
         public ReadOnlyCollection<InstalledVoice> GetInstalledVoices()
         {
             // Columns: Pty Language Age/Gender VoiceName File Other Languages; the name has underscores for spaces.
-            string list = Run("--voices", null, out _);
+            string list = Encoding.UTF8.GetString(Run("--voices", null));
             return list.Split('\n').Skip(1)
                 .Select(line => line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
                 .Where(columns => columns.Length > 3)
@@ -113,7 +113,7 @@ namespace System.Speech.Synthesis
                 byte[] wav;
                 try
                 {
-                    Run(arguments, text, out wav);
+                    wav = Run(arguments, text);
                 }
                 catch (Exception)
                 {
@@ -144,7 +144,7 @@ namespace System.Speech.Synthesis
             }
         }
 
-        private string Run(string arguments, string input, out byte[] output)
+        private byte[] Run(string arguments, string input)
         {
             var start = new ProcessStartInfo("espeak-ng", arguments)
             {
@@ -165,8 +165,7 @@ namespace System.Speech.Synthesis
                 process.StandardOutput.BaseStream.CopyTo(buffer);
                 process.WaitForExit();
                 lock (sync) { synthesis = null; }
-                output = buffer.ToArray();
-                return Encoding.UTF8.GetString(output);
+                return buffer.ToArray();
             }
         }
     }
