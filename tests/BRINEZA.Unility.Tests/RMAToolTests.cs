@@ -1,25 +1,21 @@
-using System.Runtime.CompilerServices;
-
 namespace BRINEZA.Unility.Tests
 {
     public class RMAToolTests
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static long AllocateAndDrop()
-        {
-            var block = new byte[64 * 1024 * 1024];
-            block[block.Length - 1] = 1;
-            return GC.GetTotalMemory(false);
-        }
-
         [Fact]
         public void ClearMemory_CollectsDroppedMemory_AndClearAllMemoryRuns()
         {
-            long withBlock = AllocateAndDrop();
+            // The block lives only on a thread that has ended, so no stack keeps it alive. Mono also
+            // keeps it for any stale stack value that points inside it, so it stays at 100 KB: still
+            // a large object, which only a full collection frees.
+            WeakReference? block = null;
+            var thread = new Thread(() => block = new WeakReference(new byte[100 * 1024]));
+            thread.Start();
+            thread.Join();
 
             RMATool.ClearMemory();
 
-            Assert.True(GC.GetTotalMemory(false) < withBlock - 32 * 1024 * 1024);
+            Assert.False(block!.IsAlive);
             RMATool.ClearAllMemory();
         }
     }
