@@ -39,7 +39,7 @@ namespace BRINEZA.Unility
         {
             try
             {
-                System.Diagnostics.Process iqiyi = new Process();
+                using System.Diagnostics.Process iqiyi = new Process();
                 iqiyi.StartInfo.WorkingDirectory = Path;
                 iqiyi.StartInfo.FileName = FileName;
                 bool flag = iqiyi.Start();
@@ -82,7 +82,7 @@ namespace BRINEZA.Unility
         {
             ConsoleTool.KillProcess(processName);
             System.Threading.Thread.Sleep(1000);
-            if (ConsoleTool.StartProcess(path, filename))
+            if (ConsoleTool.StartProcess(path, filename, false)) //窗口由下方按isHide隐藏
             {
                 if (isHide)
                 {
@@ -147,9 +147,10 @@ namespace BRINEZA.Unility
                     System.Diagnostics.Debug.WriteLine(e.Data);
                     message.AppendLine(e.Data);
                 }
-                else
+                else if (e.Data != null)
                 {
-                    message.AppendLine("控制台异常");
+                    //空行照样保留；输出流结束时Data为null，不拼接
+                    message.AppendLine();
                 }
 
             };

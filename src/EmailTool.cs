@@ -5,6 +5,9 @@ using System.Net;
 using System.Net.Mail;
 using System.Net.NetworkInformation;
 using BRINEZA.Log;
+using MailKit.Security;
+using MimeKit;
+using SmtpClient = MailKit.Net.Smtp.SmtpClient;
 
 namespace BRINEZA.Unility
 {
@@ -30,7 +33,7 @@ namespace BRINEZA.Unility
         {
             try
             {
-                MailMessage message = new MailMessage();
+                using MailMessage message = new MailMessage();
                 //主题
                 message.Subject = "“Dalsarel.example”提醒：[ " + EmailTheme.Trim() + " ]";
                 //内容
@@ -55,19 +58,23 @@ namespace BRINEZA.Unility
                 {
                     message.CC.Add(new MailAddress(CcAddress));
                 }
-                SmtpClient sc = new SmtpClient();
-                sc.Host = MailServer;
-                sc.DeliveryMethod = SmtpDeliveryMethod.Network;
+                using SmtpClient sc = new SmtpClient();
+                //465端口用隐式SSL，25端口须先STARTTLS加密，账号密码与邮件不以明文传输
                 if (NetTool.Telnet(NetTool.GetUrlIp(MailServer), 465))
                 {
-                    sc.Port = 465;
+                    sc.Connect(MailServer, 465, SecureSocketOptions.SslOnConnect);
                 }
                 else
                 {
-                    sc.Port = 25;
+                    sc.Connect(MailServer, 25, SecureSocketOptions.StartTls);
                 }
-                sc.Credentials = new NetworkCredential(MailUserName, MailPassword);
-                sc.Send(message);
+                //服务器提供认证时登录
+                if (sc.AuthenticationMechanisms.Count > 0)
+                {
+                    sc.Authenticate(MailUserName, MailPassword);
+                }
+                sc.Send((MimeMessage)message);
+                sc.Disconnect(true);
                 return true;
             }
             catch (Exception ex)
@@ -90,7 +97,7 @@ namespace BRINEZA.Unility
 
             sb.Append("<div class='emailtitle' style='border-radius: 5px;border:1px solid #eee;overflow: hidden;'>");
             sb.Append("    <h2 style='color:#fff;background: #3798e8;line-height:60px;font-size:18px;font-weight:normal;margin:0;text-align:center;'>");
-            sb.Append("        <strong>[ " + State+ " ]</ strong >");
+            sb.Append("        <strong>[ " + State+ " ]</strong>");
             sb.Append("    </h2>");
             sb.Append("    <div class='emailtext' style='background:#fff;padding:20px 32px 40px -30px;'>");
             sb.Append(Content);

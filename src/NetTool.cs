@@ -26,7 +26,7 @@ namespace BRINEZA.Unility
             if (string.IsNullOrEmpty(Ip)) { return false; }
             try
             {
-                Ping ping = new Ping();
+                using Ping ping = new Ping();
 
                 PingReply pingReply = ping.Send(Ip);
 
@@ -60,7 +60,7 @@ namespace BRINEZA.Unility
                 IPAddress iPAddress = IPAddress.Parse(serviceUrl);
                 IPEndPoint point = new IPEndPoint(iPAddress, Port);
                 //以终结点、寻址、流的形式、tcp协议，创建套接字对象
-                using (Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+                using (Socket sock = new Socket(iPAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp))
                 {
                     //定义了一个实际的动作，将服务器连上
                     TimeoutCheckerTool check = new TimeoutCheckerTool(delegate

@@ -38,7 +38,7 @@ namespace BRINEZA.Unility
             }
             // The file is loaded again on every call, and a missing file makes the Bitmap
             // constructor throw. iconSize is passed on as the icon's size in percent of the code.
-            Bitmap BackgroundImage = new Bitmap(iconPath);
+            using Bitmap BackgroundImage = new Bitmap(iconPath);
             return qRCode.GetGraphic(pixel, darkColor, lightColor, BackgroundImage, iconSize, iconBorder, whiteBorder);
         }
         /// <summary>

@@ -60,6 +60,7 @@ namespace BRINEZA.Unility
                 catch
                 {
                 }
+                procs[i].Dispose();
             }
         }
     }

@@ -39,7 +39,7 @@ namespace BRINEZA.Unility
                     if (data.Contains(" d=\"") && data.Contains(" fill=\"")) //指定判断条件（图标1）
                     {
                         //正则模式
-                        Regex regex = new Regex("(d=\")(?<data>.*?)(\")(.*?)(fill=\")(?<color>.*?)(\")");//正则表达式
+                        Regex regex = new Regex("( d=\")(?<data>.*?)(\")(.*?)(fill=\")(?<color>.*?)(\")");//正则表达式
 
                         // The pattern expects d to come before fill inside the element. The value
                         // of d becomes the geometry, and the value of fill becomes the brush

@@ -61,9 +61,9 @@ namespace BRINEZA.Unility.Tests
         }
 
         [Fact]
-        public void Console_ReturnsTheProgramsOutput()
+        public void Console_ReturnsTheProgramsOutput_BlankLinesIncluded()
         {
-            Assert.StartsWith("two words" + Environment.NewLine, ConsoleTool.Console("/bin/echo", "two words"));
+            Assert.Equal("two words\n\nend\n".Replace("\n", Environment.NewLine), ConsoleTool.Console("/usr/bin/printf", "\"two words\\n\\nend\\n\""));
         }
 
         [Fact]

@@ -21,6 +21,11 @@ namespace BRINEZA.Unility.Tests
             listener.Stop();
 
             Assert.False(NetTool.Telnet("127.0.0.1", open));
+
+            listener = new TcpListener(IPAddress.IPv6Loopback, 0);
+            listener.Start();
+            Assert.True(NetTool.Telnet("::1", ((IPEndPoint)listener.LocalEndpoint).Port));
+            listener.Stop();
         }
 
         [Fact]

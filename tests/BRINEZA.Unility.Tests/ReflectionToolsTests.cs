@@ -61,6 +61,9 @@ namespace BRINEZA.Unility.Tests
 
             SvgTool.SvgCodeConverter("Icon", "note", svg, out xaml, "#00ff00");
             Assert.Equal(2, xaml.Split(new[] { "Brush=\"#00ff00\"" }, StringSplitOptions.None).Length - 1);
+
+            SvgTool.SvgCodeConverter("Icon", "note", "<path id=\"a1\" d=\"M3 3\" fill=\"#0000ff\"/>", out xaml);
+            Assert.Contains("<GeometryDrawing Brush=\"#0000ff\" Geometry=\"M3 3\" />", xaml);
         }
     }
 }
