@@ -93,6 +93,8 @@ namespace BRINEZA.Unility
                 string Text1 = "BO_ {0} {1}: {2} {3} ";
                 string Text2 = " SG_ {0} : {1}|{2}@{3}{4} ({5},{6}) [{7}|{8}] \"{9}\" {10}";
                 StringBuilder stringBuilder = new StringBuilder();
+                //浮点信号的值类型记录，写在报文之后
+                StringBuilder sigValTypes = new StringBuilder();
                 stringBuilder.AppendLine("VERSION \"\"");
                 stringBuilder.AppendLine();
                 stringBuilder.AppendLine();
@@ -133,12 +135,17 @@ namespace BRINEZA.Unility
                 foreach (DBCDataStructure item in dBCDataStructures)
                 {
                     stringBuilder.AppendLine(string.Format(Text1, item.CANID, item.CANName, item.ByteLength, item.Describe));
-                    foreach (DBCDataStructure._Channel _channel in item.Channel)
+                    foreach (DBCDataStructure._Channel _channel in item.Channel ?? new List<DBCDataStructure._Channel>())
                     {
                         stringBuilder.AppendLine(string.Format(Text2, _channel.ChannelName, _channel.StartBit, _channel.DataLength, _channel.DataOrder, _channel.DataType, _channel.ScalingFactor, _channel.Offset, _channel.MinScope, _channel.MaxScope, _channel.Unit, _channel.Describe));
+                        if (_channel.SigValType != "0")
+                        {
+                            sigValTypes.AppendLine(string.Format("SIG_VALTYPE_ {0} {1} : {2};", item.CANID, _channel.ChannelName, _channel.SigValType));
+                        }
                     }
                     stringBuilder.AppendLine();
                 }
+                stringBuilder.Append(sigValTypes);
                 FileTool.StringToFile(FilePath, stringBuilder.ToString());
             }
             catch (Exception ex)
@@ -215,19 +222,16 @@ namespace BRINEZA.Unility
                         //如果是报文
                         if (rx.IsMatch(line))
                         {
-                            if (i.Equals(0))
-                            {
-                                //创建新的报文数据
-                                dBCDataStructure = new DBCDataStructure();
-                                _Channels = new List<DBCDataStructure._Channel>();
-                                strings = line.Split(' ');
-                                dBCDataStructure.CANID = strings[1];
-                                dBCDataStructure.CANName = strings[2].Replace(":", "");
-                                dBCDataStructure.ByteLength = strings[3];
-                                dBCDataStructure.Describe = strings[4];
-                                DBCDataStructures.Add(dBCDataStructure);
-                                i++;
-                            }
+                            //创建新的报文数据(上一报文无信号时也新建)
+                            dBCDataStructure = new DBCDataStructure();
+                            _Channels = new List<DBCDataStructure._Channel>();
+                            strings = line.Split(' ');
+                            dBCDataStructure.CANID = strings[1];
+                            dBCDataStructure.CANName = strings[2].Replace(":", "");
+                            dBCDataStructure.ByteLength = strings[3];
+                            dBCDataStructure.Describe = strings[4];
+                            DBCDataStructures.Add(dBCDataStructure);
+                            i++;
                         }
                         //如果是信号
                         if (rx2.IsMatch(line))
@@ -289,6 +293,8 @@ namespace BRINEZA.Unility
             catch (Exception ex)
             {
                 LogHelper.Error("循环读取解析数据异常" + ex.ToString());
+                //解析失败不返回部分数据
+                DBCDataStructures.Clear();
             }
             return (DBCDataStructures.Count > 0 ? DBCDataStructures : null, FilePath, FileName);
         }

@@ -237,11 +237,10 @@ namespace BRINEZA.Unility
                             list.停机编号 = ByteTool.ByteToInt(data2[i], false).ToString();
                             break;
                         case 7:
-                            // The day and month bytes are written out as decimal text and read
-                            // back as hexadecimal before conversion. The year spans two bytes;
-                            // hour, minute and second take one byte each.
-                            int day = ByteTool.ByteToInt((byte)int.Parse(bytes1[28].ToString(), System.Globalization.NumberStyles.HexNumber), false);
-                            int month = ByteTool.ByteToInt((byte)int.Parse(bytes1[29].ToString(), System.Globalization.NumberStyles.HexNumber), false);
+                            // Day and month take one byte each. The year spans two bytes; hour,
+                            // minute and second take one byte each.
+                            int day = ByteTool.ByteToInt(bytes1[28], false);
+                            int month = ByteTool.ByteToInt(bytes1[29], false);
                             int year = ByteTool.ByteToInt(new byte[] { bytes1[30], bytes1[31] }, false);
 
                             int hour = ByteTool.ByteToInt(bytes1[32], false);
@@ -252,8 +251,8 @@ namespace BRINEZA.Unility
                             list.详情开始时间 = $"{year}-{month}-{day} {hour}:{minute}:{second}";
                             break;
                         case 8:
-                            int day1 = ByteTool.ByteToInt((byte)int.Parse(bytes1[35].ToString(), System.Globalization.NumberStyles.HexNumber), false);
-                            int month1 = ByteTool.ByteToInt((byte)int.Parse(bytes1[36].ToString(), System.Globalization.NumberStyles.HexNumber), false);
+                            int day1 = ByteTool.ByteToInt(bytes1[35], false);
+                            int month1 = ByteTool.ByteToInt(bytes1[36], false);
                             int year1 = ByteTool.ByteToInt(new byte[] { bytes1[37], bytes1[38] }, false);
 
                             int hour1 = ByteTool.ByteToInt(bytes1[39], false);

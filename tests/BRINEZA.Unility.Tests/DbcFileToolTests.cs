@@ -32,21 +32,26 @@ namespace BRINEZA.Unility.Tests
         };
 
         [Fact]
-        public void SaveChannelData_IsReadBackByOpenChannelData()
+        public void SaveChannelData_IsReadBackByOpenChannelData_OrAMalformedFileByNothing()
         {
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dbc");
-            Assert.True(tool.SaveChannelData(Messages(), path));
-            File.AppendAllText(path, "SIG_VALTYPE_ 100 Level : 1;\n");
+            var saved = Messages();
+            saved[0].Channel[1].SigValType = "1";
+            saved.Insert(1, new DBCDataStructure { CANID = "150", CANName = "Empty", ByteLength = "0", Describe = "none" });
+            Assert.True(tool.SaveChannelData(saved, path));
 
             var (messages, filepath, filename) = tool.OpenChannelData(path, "engine.dbc");
 
             Assert.Equal((path, "engine.dbc"), (filepath, filename));
-            Assert.Equal(new[] { "100:Engine:8:Motor", "200:Body:8:Door" }, messages.Select(m => $"{m.CANID}:{m.CANName}:{m.ByteLength}:{m.Describe}"));
+            Assert.Equal(new[] { "100:Engine:8:Motor", "150:Empty:0:none", "200:Body:8:Door" }, messages.Select(m => $"{m.CANID}:{m.CANName}:{m.ByteLength}:{m.Describe}"));
             var speed = messages[0].Channel[0];
             Assert.Equal(("Speed", "0", "16", "1", "+", "0.1", "0", "0", "100", "", "d", "0"),
                 (speed.ChannelName, speed.StartBit, speed.DataLength, speed.DataOrder, speed.DataType, speed.ScalingFactor, speed.Offset, speed.MinScope, speed.MaxScope, speed.Unit, speed.Describe, speed.SigValType));
             Assert.Equal("1", messages[0].Channel[1].SigValType);
-            Assert.Equal("Angle", messages[1].Channel.Single().ChannelName);
+            Assert.Equal("Angle", messages[2].Channel.Single().ChannelName);
+
+            File.AppendAllText(path, " SG_ Broken\n");
+            Assert.Null(tool.OpenChannelData(path, "engine.dbc").DBCDataStructures);
             File.Delete(path);
         }
 

@@ -56,9 +56,9 @@ namespace BRINEZA.Unility.Tests
         [Fact]
         public void SHIS_DecodesHistoryRecordsWithBothTimeForms()
         {
-            byte[] date = { 9, 5, 0xE8, 0x07, 8, 3, 9 };
+            byte[] start = { 25, 11, 0xE8, 0x07, 8, 3, 9 }, end = { 12, 10, 0xE8, 0x07, 8, 3, 9 };
             var record = Le(77).Concat(Number(12, 1, 2)).Concat(Number(13, 3, 4)).Concat(Le(0)).Concat(Le(3600))
-                .Concat(Le(3600)).Concat(Le(15)).Concat(date).Concat(date).ToArray();
+                .Concat(Le(3600)).Concat(Le(15)).Concat(start).Concat(end).ToArray();
             var json = JObject.Parse(PlcDataParseTool.SHIS(Reply(Header(1).Concat(record).Concat(record))));
 
             var list = (JArray)json["消息详情"];
@@ -70,8 +70,8 @@ namespace BRINEZA.Unility.Tests
             Assert.Equal("1970-01-01 09:00:00", (string)list[0]["结束时间"]);
             Assert.Equal("3600", (string)list[0]["停机时长"]);
             Assert.Equal("15", (string)list[0]["停机编号"]);
-            Assert.Equal("2024-5-9 8:3:9", (string)list[0]["详情开始时间"]);
-            Assert.Equal("2024-5-9 8:3:9", (string)list[0]["详情结束时间"]);
+            Assert.Equal("2024-11-25 8:3:9", (string)list[0]["详情开始时间"]);
+            Assert.Equal("2024-10-12 8:3:9", (string)list[0]["详情结束时间"]);
         }
 
         [Fact]
