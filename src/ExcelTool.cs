@@ -31,6 +31,7 @@ namespace BRINEZA.Unility
                 {
                     IWorkbook workbook = new XSSFWorkbook();
                     ISheet sheet = workbook.CreateSheet(formName);
+                    var styles = new Dictionary<(bool, bool, double, string, bool, bool, Tuple<byte, byte, byte>), ICellStyle>();
                     #region 根据行列数组插入数据至Excel
                     for (int i = 0; i < excelDatas.Count; i++)
                     {
@@ -66,54 +67,59 @@ namespace BRINEZA.Unility
                                     rows.CreateCell(excelDatas[i].CellDetails[f].CellIndex).SetCellValue("");
                                     break;
                             }
-                            //创建样式
-                            ICellStyle style = workbook.CreateCellStyle();
-
-                            //是否横向居中
-                            if (excelDatas[i].CellDetails[f].HorizontalAlignmentCenter)
+                            //创建样式(格式相同的单元格共用一个样式与字体，免得超出工作簿的样式上限)
+                            var styleKey = (excelDatas[i].CellDetails[f].HorizontalAlignmentCenter, excelDatas[i].CellDetails[f].VerticalAlignmentCenter, excelDatas[i].CellDetails[f].FontHeightInPoints, excelDatas[i].CellDetails[f].FontName, excelDatas[i].CellDetails[f].Bold, excelDatas[i].CellDetails[f].WrapText, excelDatas[i].CellDetails[f].BackColor);
+                            if (!styles.TryGetValue(styleKey, out ICellStyle style))
                             {
-                                style.Alignment = HorizontalAlignment.Center;
-                            }
+                                style = workbook.CreateCellStyle();
 
-                            //是否垂直居中
-                            if (excelDatas[i].CellDetails[f].VerticalAlignmentCenter)
-                            {
-                                style.VerticalAlignment = VerticalAlignment.Center;
-                            }
+                                //是否横向居中
+                                if (excelDatas[i].CellDetails[f].HorizontalAlignmentCenter)
+                                {
+                                    style.Alignment = HorizontalAlignment.Center;
+                                }
 
-                            //设置单元格边框样式
-                            short borderColor = 22;
-                            BorderStyle borderStyle = BorderStyle.Thin; // 定义边框样式
-                            style.BorderTop = borderStyle;
-                            style.TopBorderColor = borderColor;
-                            style.BorderBottom = borderStyle;
-                            style.BottomBorderColor = borderColor;
+                                //是否垂直居中
+                                if (excelDatas[i].CellDetails[f].VerticalAlignmentCenter)
+                                {
+                                    style.VerticalAlignment = VerticalAlignment.Center;
+                                }
 
-                            style.BorderLeft = borderStyle;
-                            style.LeftBorderColor = borderColor;
+                                //设置单元格边框样式
+                                short borderColor = 22;
+                                BorderStyle borderStyle = BorderStyle.Thin; // 定义边框样式
+                                style.BorderTop = borderStyle;
+                                style.TopBorderColor = borderColor;
+                                style.BorderBottom = borderStyle;
+                                style.BottomBorderColor = borderColor;
 
-                            style.BorderRight = borderStyle;
-                            style.RightBorderColor = borderColor;
+                                style.BorderLeft = borderStyle;
+                                style.LeftBorderColor = borderColor;
 
-                            //创建字体样式（传参）
-                            IFont font = workbook.CreateFont();
-                            font.FontHeightInPoints = excelDatas[i].CellDetails[f].FontHeightInPoints;//字体大小
-                            font.FontName = excelDatas[i].CellDetails[f].FontName;//字体
-                            font.IsBold = excelDatas[i].CellDetails[f].Bold;//粗体
-                            style.SetFont(font);
+                                style.BorderRight = borderStyle;
+                                style.RightBorderColor = borderColor;
 
-                            //设置文本换行
-                            style.WrapText = excelDatas[i].CellDetails[f].WrapText;
+                                //创建字体样式（传参）
+                                IFont font = workbook.CreateFont();
+                                font.FontHeightInPoints = excelDatas[i].CellDetails[f].FontHeightInPoints;//字体大小
+                                font.FontName = excelDatas[i].CellDetails[f].FontName;//字体
+                                font.IsBold = excelDatas[i].CellDetails[f].Bold;//粗体
+                                style.SetFont(font);
+
+                                //设置文本换行
+                                style.WrapText = excelDatas[i].CellDetails[f].WrapText;
 
 
-                            //判断是否输入背景颜色参数
-                            if (excelDatas[i].CellDetails[f].BackColor != null)
-                            {
-                                //设置样式
-                                style.FillForegroundColor = 0;
-                                style.FillPattern = FillPattern.SolidForeground;//样式裁剪
-                                                                                //设置背景色
-                                ((XSSFColor)style.FillForegroundColorColor).SetRgb(new byte[] { excelDatas[i].CellDetails[f].BackColor.Item1, excelDatas[i].CellDetails[f].BackColor.Item2, excelDatas[i].CellDetails[f].BackColor.Item3 });
+                                //判断是否输入背景颜色参数
+                                if (excelDatas[i].CellDetails[f].BackColor != null)
+                                {
+                                    //设置样式
+                                    style.FillForegroundColor = 0;
+                                    style.FillPattern = FillPattern.SolidForeground;//样式裁剪
+                                                                                    //设置背景色
+                                    ((XSSFColor)style.FillForegroundColorColor).SetRgb(new byte[] { excelDatas[i].CellDetails[f].BackColor.Item1, excelDatas[i].CellDetails[f].BackColor.Item2, excelDatas[i].CellDetails[f].BackColor.Item3 });
+                                }
+                                styles.Add(styleKey, style);
                             }
 
                             //设置单元格样式
@@ -627,13 +633,13 @@ namespace BRINEZA.Unility
         {
             array.Sort();//将数组进行从小到大排序
             double i = (array.Count - 1) * p;//按照插值计算公式确定排序等级（即序号i,从小到大递增）
-            string iStr = i.ToString("F");//转为字符串
+            string iStr = i.ToString("F15", System.Globalization.CultureInfo.InvariantCulture);//转为字符串
             int indexI = iStr.LastIndexOf(".");//查找小数点的位置
             int intI = int.Parse(iStr.Substring(0, indexI));//分离整数部分
             string mantissaStr = "0." + iStr.Substring(indexI + 1, iStr.Length - indexI - 1);
-            double mantissa = double.Parse(mantissaStr);//得到序号的尾数部分
+            double mantissa = double.Parse(mantissaStr, System.Globalization.CultureInfo.InvariantCulture);//得到序号的尾数部分
             double beforeValue = double.Parse(array[intI].ToString());//得到插值基础数值
-            double afterValue = double.Parse(array[intI + 1].ToString());
+            double afterValue = mantissa == 0 ? beforeValue : double.Parse(array[intI + 1].ToString());//序号为整数时无需后一个数
             double num = (1 - mantissa) * beforeValue + mantissa * afterValue;//根据公式计算插入值
             return Math.Round(num, 4);
         }

@@ -20,6 +20,8 @@ namespace BRINEZA.Unility.Tests
             Assert.Equal(2, ExcelTool.Median(new double[] { 3, 1, 2 }));
             Assert.Equal(2.5, ExcelTool.Median(new double[] { 4, 1, 3, 2 }));
             Assert.Equal(38.8, ExcelTool.PERCENTILE(new ArrayList { 51, 39, 46, 38, 29, 48, 40, 53, 56, 55 }, 0.2));
+            Assert.Equal(56, ExcelTool.PERCENTILE(new ArrayList { 51, 39, 56 }, 1));
+            Assert.Equal(7, ExcelTool.PERCENTILE(new ArrayList { 7 }, 0.5));
             Assert.Equal(1, ExcelTool.LN(Math.E));
             Assert.Equal(2.718282, ExcelTool.EXP(1));
         }

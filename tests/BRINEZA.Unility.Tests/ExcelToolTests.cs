@@ -74,6 +74,13 @@ namespace BRINEZA.Unility.Tests
             File.Delete(path);
 
             Assert.Equal((false, "数据表格为空"), tool.DataTableToExcelExp("Data", path, false, new DataTable()));
+
+            // More cells than a workbook has styles.
+            var big = new DataTable();
+            for (int c = 0; c < 10; c++) { big.Columns.Add("c" + c); }
+            for (int r = 0; r < 6500; r++) { big.Rows.Add(Enumerable.Repeat((object)"x", 10).ToArray()); }
+            Assert.Equal((true, "导出成功"), tool.DataTableToExcelExp("Big", path, false, big));
+            File.Delete(path);
         }
 
         [Fact]
