@@ -249,6 +249,8 @@ namespace BRINEZA.Unility
             //读取datagrid中各单元格中的数据
             for (int j = 0; j < dataGridView.Rows.Count; j++)
             {
+                //跳过供用户新增的空白行
+                if (dataGridView.Rows[j].IsNewRow) { continue; }
                 DataRow dataRow = dataTable.NewRow();
                 for (int k = 0; k < dataGridView.Columns.Count; k++)
                 {
@@ -414,7 +416,7 @@ namespace BRINEZA.Unility
                         {
                             // 获取sheet的最后一行的索引。0到sheet.LastRowNum，所以需要加1，才能取到所有的行
                             int rowCount = sheet.LastRowNum;
-                            if (rowCount > 0)
+                            if (rowCount > 0 || sheet.GetRow(0) != null)
                             {
                                 // 获取第一行
                                 IRow firstRow = sheet.GetRow(0);
@@ -426,7 +428,7 @@ namespace BRINEZA.Unility
                                 {
                                     startRow = 1; // 第一行为标题列名,就从第二行开始读取
                                                   // 对第一行的每一个单元格进行循环
-                                    for (int i = firstRow.FirstCellNum; i < cellCount; i++)
+                                    for (int i = 0; i < cellCount; i++)
                                     {
                                         cell = firstRow.GetCell(i); // 获取第i个索引的单元格
                                                                     // 如果单元格不为空
@@ -441,11 +443,16 @@ namespace BRINEZA.Unility
                                                 dt.Columns.Add(column);
                                             }
                                         }
+                                        else
+                                        {
+                                            // 没有标题的列也占一列，使列索引与单元格索引一致
+                                            dt.Columns.Add(new DataColumn("column" + (i + 1).ToString()));
+                                        }
                                     }
                                 }
                                 else
                                 {
-                                    for (int i = firstRow.FirstCellNum; i < cellCount; i++)
+                                    for (int i = 0; i < cellCount; i++)
                                     {
                                         column = new DataColumn("column" + (i + 1).ToString());
                                         dt.Columns.Add(column);
@@ -490,7 +497,19 @@ namespace BRINEZA.Unility
                                             case CellType.String:
                                                 //字符类型
                                                 dataRow[j] = cell.StringCellValue;
-                                                break;                                            
+                                                break;
+                                            case CellType.Boolean:
+                                                dataRow[j] = cell.BooleanCellValue;
+                                                break;
+                                            case CellType.Formula:
+                                                //公式单元格取其缓存的计算结果
+                                                switch (cell.CachedFormulaResultType)
+                                                {
+                                                    case CellType.Numeric: dataRow[j] = cell.NumericCellValue; break;
+                                                    case CellType.String: dataRow[j] = cell.StringCellValue; break;
+                                                    case CellType.Boolean: dataRow[j] = cell.BooleanCellValue; break;
+                                                }
+                                                break;
                                         }
                                     }
                                     //把创建好的数据行添加到DataTable中
@@ -502,8 +521,9 @@ namespace BRINEZA.Unility
                 }
                 return dt;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                BRINEZA.Log.LogHelper.Error("读取Excel异常:" + ex.ToString());
                 if (fs != null)
                 {
                     fs.Close();

@@ -84,21 +84,25 @@ namespace BRINEZA.Unility.Tests
         }
 
         [Fact]
-        public void ExcelToDataTable_ReadsXlsWithNumbersAndBlanks()
+        public void ExcelToDataTable_ReadsXlsWithNumbersFormulasBooleansAndBlanks()
         {
+            // Column A is empty, and the header of column C is missing.
             var path = TempFile(".xls");
             var workbook = new HSSFWorkbook();
             var sheet = workbook.CreateSheet("S");
-            sheet.CreateRow(0).CreateCell(0).SetCellValue("Count");
-            sheet.GetRow(0).CreateCell(1).SetCellValue("Note");
-            sheet.CreateRow(1).CreateCell(0).SetCellValue(3.5);
+            sheet.CreateRow(0).CreateCell(1).SetCellValue("Count");
+            sheet.GetRow(0).CreateCell(3).SetCellValue("Note");
+            sheet.GetRow(0).CreateCell(4).SetCellValue("Done");
+            sheet.CreateRow(1).CreateCell(1).SetCellValue(3.5);
+            sheet.GetRow(1).CreateCell(2).SetCellFormula("B2*2");
+            sheet.GetRow(1).CreateCell(4).SetCellValue(true);
+            workbook.GetCreationHelper().CreateFormulaEvaluator().EvaluateAll();
             using (var stream = File.Create(path)) { workbook.Write(stream); }
 
             var table = ExcelToDataTable(path, true);
 
-            Assert.Equal(new[] { "Count", "Note" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
-            Assert.Equal("3.5", table.Rows[0][0].ToString());
-            Assert.Equal("", table.Rows[0][1]);
+            Assert.Equal(new[] { "column1", "Count", "column3", "Note", "Done" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal("|3.5|7||True", string.Join("|", table.Rows[0].ItemArray));
             File.Delete(path);
 
             Assert.Null(ExcelToDataTable(path, true));
