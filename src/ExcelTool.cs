@@ -480,7 +480,8 @@ namespace BRINEZA.Unility
                                         }
                                         // 如果单元格不为空，获取单元格的类型，给不同的类型赋值
                                         // 判断单元格的类型
-                                        switch (cell.CellType)
+                                        // 公式单元格按其缓存的计算结果的类型取值
+                                        switch (cell.CellType == CellType.Formula ? cell.CachedFormulaResultType : cell.CellType)
                                         {
                                             case CellType.Blank:
                                                 dataRow[j] = "";//如果是空白的单元格，就赋值为空
@@ -500,15 +501,6 @@ namespace BRINEZA.Unility
                                                 break;
                                             case CellType.Boolean:
                                                 dataRow[j] = cell.BooleanCellValue;
-                                                break;
-                                            case CellType.Formula:
-                                                //公式单元格取其缓存的计算结果
-                                                switch (cell.CachedFormulaResultType)
-                                                {
-                                                    case CellType.Numeric: dataRow[j] = cell.NumericCellValue; break;
-                                                    case CellType.String: dataRow[j] = cell.StringCellValue; break;
-                                                    case CellType.Boolean: dataRow[j] = cell.BooleanCellValue; break;
-                                                }
                                                 break;
                                         }
                                     }
