@@ -39,13 +39,13 @@ namespace BRINEZA.Unility
         {
             try
             {
-                using System.Diagnostics.Process iqiyi = new Process();
-                iqiyi.StartInfo.WorkingDirectory = Path;
-                iqiyi.StartInfo.FileName = FileName;
-                bool flag = iqiyi.Start();
+                using Process process = new Process();
+                process.StartInfo.WorkingDirectory = Path;
+                process.StartInfo.FileName = FileName;
+                bool flag = process.Start();
                 if (isHide)
                 {
-                    System.Threading.Tasks.Task.Factory.StartNew(() => { bool js = false; while (js == false) { js = hideConsole(Path + "\\" + FileName); System.Threading.Thread.Sleep(1000); } });
+                    System.Threading.Tasks.Task.Factory.StartNew(() => { bool hidden = false; while (hidden == false) { hidden = hideConsole(Path + "\\" + FileName); System.Threading.Thread.Sleep(1000); } });
                 }
                 return flag;
             }
@@ -86,7 +86,7 @@ namespace BRINEZA.Unility
             {
                 if (isHide)
                 {
-                    System.Threading.Tasks.Task.Factory.StartNew(() => { bool js = false; while (js == false) { js = hideConsole(path + "\\" + filename); System.Threading.Thread.Sleep(1000); } });
+                    System.Threading.Tasks.Task.Factory.StartNew(() => { bool hidden = false; while (hidden == false) { hidden = hideConsole(path + "\\" + filename); System.Threading.Thread.Sleep(1000); } });
                 }
             }
         }
@@ -122,7 +122,7 @@ namespace BRINEZA.Unility
         public static string Console(string Path, string Data = null, bool Hide = true)
         {
             string dir = Path.Replace(Path.Split('\\')[Path.Split('\\').Length - 1], "");
-            ProcessStartInfo ProcessStartInfoobj = new ProcessStartInfo()
+            ProcessStartInfo startInfo = new ProcessStartInfo()
             {
                 WorkingDirectory = dir,     //文件所在目录
                 FileName = Path,    //启动文件名
@@ -133,11 +133,11 @@ namespace BRINEZA.Unility
                 WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden
             };
             //传参
-            if (Data != null) { ProcessStartInfoobj.Arguments = Data; }
+            if (Data != null) { startInfo.Arguments = Data; }
             //启动文件
             StringBuilder message = new StringBuilder();
 
-            var p = System.Diagnostics.Process.Start(ProcessStartInfoobj);
+            var p = Process.Start(startInfo);
 
             p.OutputDataReceived += (sender, e) =>
             {
