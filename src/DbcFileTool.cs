@@ -90,8 +90,8 @@ namespace BRINEZA.Unility
                         return false;
                     }
                 }
-                string Text1 = "BO_ {0} {1}: {2} {3} ";
-                string Text2 = " SG_ {0} : {1}|{2}@{3}{4} ({5},{6}) [{7}|{8}] \"{9}\" {10}";
+                string messageFormat = "BO_ {0} {1}: {2} {3} ";
+                string signalFormat = " SG_ {0} : {1}|{2}@{3}{4} ({5},{6}) [{7}|{8}] \"{9}\" {10}";
                 StringBuilder stringBuilder = new StringBuilder();
                 //浮点信号的值类型记录，写在报文之后
                 StringBuilder sigValTypes = new StringBuilder();
@@ -134,10 +134,10 @@ namespace BRINEZA.Unility
                 stringBuilder.AppendLine();
                 foreach (DBCDataStructure item in dBCDataStructures)
                 {
-                    stringBuilder.AppendLine(string.Format(Text1, item.CANID, item.CANName, item.ByteLength, item.Describe));
+                    stringBuilder.AppendLine(string.Format(messageFormat, item.CANID, item.CANName, item.ByteLength, item.Describe));
                     foreach (DBCDataStructure._Channel _channel in item.Channel ?? new List<DBCDataStructure._Channel>())
                     {
-                        stringBuilder.AppendLine(string.Format(Text2, _channel.ChannelName, _channel.StartBit, _channel.DataLength, _channel.DataOrder, _channel.DataType, _channel.ScalingFactor, _channel.Offset, _channel.MinScope, _channel.MaxScope, _channel.Unit, _channel.Describe));
+                        stringBuilder.AppendLine(string.Format(signalFormat, _channel.ChannelName, _channel.StartBit, _channel.DataLength, _channel.DataOrder, _channel.DataType, _channel.ScalingFactor, _channel.Offset, _channel.MinScope, _channel.MaxScope, _channel.Unit, _channel.Describe));
                         if (_channel.SigValType != "0")
                         {
                             sigValTypes.AppendLine(string.Format("SIG_VALTYPE_ {0} {1} : {2};", item.CANID, _channel.ChannelName, _channel.SigValType));
@@ -178,13 +178,13 @@ namespace BRINEZA.Unility
         /// </summary>
         public (string FilePath, string SafeFileName) OpenFiles(string fileExt, string Message)
         {
-            OpenFileDialog OpenFileDialog = new OpenFileDialog();   //实例化Open文件对话框功能
-            OpenFileDialog.Title = Message;                        //对话框标题
-            OpenFileDialog.DefaultExt = fileExt;                                    //显示文件的类型
-            OpenFileDialog.Filter = fileExt + "文件|*." + fileExt;           //筛选文件
-            if (OpenFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            OpenFileDialog dialog = new OpenFileDialog();   //实例化Open文件对话框功能
+            dialog.Title = Message;                        //对话框标题
+            dialog.DefaultExt = fileExt;                                    //显示文件的类型
+            dialog.Filter = fileExt + "文件|*." + fileExt;           //筛选文件
+            if (dialog.ShowDialog() == DialogResult.OK)
             {
-                return (OpenFileDialog.FileName, OpenFileDialog.SafeFileName);
+                return (dialog.FileName, dialog.SafeFileName);
             }
             else
             {
@@ -209,18 +209,18 @@ namespace BRINEZA.Unility
 
                     //拆分字符串
                     string[] strings;
-                    int i = 0;
-                    int j = 0;
+                    int messagesSinceSignal = 0;
+                    int signalCount = 0;
                     DBCDataStructure dBCDataStructure = null;
                     List<DBCDataStructure._Channel> _Channels = null;
                     while ((line = reader.ReadLine()) != null)
                     {
                         //校验字符串
-                        Regex rx = new Regex(@"^BO_ \d+");
-                        Regex rx2 = new Regex(@"^ SG_ [.]*");
-                        Regex rx3 = new Regex(@"^SIG_VALTYPE_ \d+");
+                        Regex messageRegex = new Regex(@"^BO_ \d+");
+                        Regex signalRegex = new Regex(@"^ SG_ [.]*");
+                        Regex valueTypeRegex = new Regex(@"^SIG_VALTYPE_ \d+");
                         //如果是报文
-                        if (rx.IsMatch(line))
+                        if (messageRegex.IsMatch(line))
                         {
                             //创建新的报文数据(上一报文无信号时也新建)
                             dBCDataStructure = new DBCDataStructure();
@@ -231,43 +231,43 @@ namespace BRINEZA.Unility
                             dBCDataStructure.ByteLength = strings[3];
                             dBCDataStructure.Describe = strings[4];
                             DBCDataStructures.Add(dBCDataStructure);
-                            i++;
+                            messagesSinceSignal++;
                         }
                         //如果是信号
-                        if (rx2.IsMatch(line))
+                        if (signalRegex.IsMatch(line))
                         {
-                            if (i >= 1 || j >= 1)
+                            if (messagesSinceSignal >= 1 || signalCount >= 1)
                             {
                                 strings = line.Split(' ');
                                 DBCDataStructure._Channel _Channel = new DBCDataStructure._Channel();
                                 _Channel.ChannelName = strings[2];
                                 _Channel.Unit = strings[7].Split('"')[1];
                                 _Channel.Describe = strings[8];
-                                //DataA
-                                string[] strs1 = strings[4].Split('|', '@');
-                                _Channel.StartBit = strs1[0];
-                                _Channel.DataLength = strs1[1];
-                                _Channel.DataOrder = strs1[2].Substring(0, 1);
-                                _Channel.DataType = strs1[2].Substring(1, 1);
-                                //DataB
-                                string[] strs2 = strings[5].Split('(', ',', ')');
-                                _Channel.ScalingFactor = strs2[1];
-                                _Channel.Offset = strs2[2];
-                                //DataC
-                                string[] strs3 = strings[6].Split('[', '|', ']');
-                                _Channel.MinScope = strs3[1];
-                                _Channel.MaxScope = strs3[2];
+                                //起始位|长度@字节序与符号
+                                string[] bits = strings[4].Split('|', '@');
+                                _Channel.StartBit = bits[0];
+                                _Channel.DataLength = bits[1];
+                                _Channel.DataOrder = bits[2].Substring(0, 1);
+                                _Channel.DataType = bits[2].Substring(1, 1);
+                                //(比例因子,偏移)
+                                string[] scaling = strings[5].Split('(', ',', ')');
+                                _Channel.ScalingFactor = scaling[1];
+                                _Channel.Offset = scaling[2];
+                                //[最小值|最大值]
+                                string[] range = strings[6].Split('[', '|', ']');
+                                _Channel.MinScope = range[1];
+                                _Channel.MaxScope = range[2];
                                 _Channels.Add(_Channel);
                                 dBCDataStructure.Channel = _Channels;
-                                j++;
-                                i = 0;
+                                signalCount++;
+                                messagesSinceSignal = 0;
                             }
                             else
                             {
                                 continue;
                             }
                         }
-                        if (rx3.IsMatch(line))
+                        if (valueTypeRegex.IsMatch(line))
                         {
                             strings = line.Split(' ');
                             string CANID = strings[1];
@@ -308,33 +308,33 @@ namespace BRINEZA.Unility
             try
             {
                 int canIdIndex = 0;
-                foreach (var dataStructures in DBCDataStructures)
+                foreach (var message in DBCDataStructures)
                 {
                     int channelIndex = 0;
-                    DBCDataStructure_Single dBCDataStructures = new DBCDataStructure_Single();
-                    dBCDataStructures.Channel = new DBCDataStructure_Single._Channel();
-                    dBCDataStructures.GroupID = dataStructures.CANID;
-                    dBCDataStructures.GroupName = dataStructures.CANName;
-                    dBCDataStructures.Length = dataStructures.ByteLength;
-                    dBCDataStructures.Describe = dataStructures.Describe;
-                    if (dataStructures.Channel != null)
+                    DBCDataStructure_Single result = new DBCDataStructure_Single();
+                    result.Channel = new DBCDataStructure_Single._Channel();
+                    result.GroupID = message.CANID;
+                    result.GroupName = message.CANName;
+                    result.Length = message.ByteLength;
+                    result.Describe = message.Describe;
+                    if (message.Channel != null)
                     {
-                        foreach (var channels in dataStructures.Channel)
+                        foreach (var channel in message.Channel)
                         {
-                            if (ChannelName.Equals(channels.ChannelName))
+                            if (ChannelName.Equals(channel.ChannelName))
                             {
-                                dBCDataStructures.Channel.ChannelName = channels.ChannelName;
-                                dBCDataStructures.Channel.DataLength = channels.DataLength;
-                                dBCDataStructures.Channel.DataOrder = channels.DataOrder;
-                                dBCDataStructures.Channel.DataType = channels.DataType;
-                                dBCDataStructures.Channel.Describe = channels.Describe;
-                                dBCDataStructures.Channel.MaxScope = channels.MaxScope;
-                                dBCDataStructures.Channel.MinScope = channels.MinScope;
-                                dBCDataStructures.Channel.Offset = channels.Offset;
-                                dBCDataStructures.Channel.ScalingFactor = channels.ScalingFactor;
-                                dBCDataStructures.Channel.StartBit = channels.StartBit;
-                                dBCDataStructures.Channel.Unit = channels.Unit;
-                                return (dBCDataStructures, canIdIndex.ToString(), channelIndex.ToString());
+                                result.Channel.ChannelName = channel.ChannelName;
+                                result.Channel.DataLength = channel.DataLength;
+                                result.Channel.DataOrder = channel.DataOrder;
+                                result.Channel.DataType = channel.DataType;
+                                result.Channel.Describe = channel.Describe;
+                                result.Channel.MaxScope = channel.MaxScope;
+                                result.Channel.MinScope = channel.MinScope;
+                                result.Channel.Offset = channel.Offset;
+                                result.Channel.ScalingFactor = channel.ScalingFactor;
+                                result.Channel.StartBit = channel.StartBit;
+                                result.Channel.Unit = channel.Unit;
+                                return (result, canIdIndex.ToString(), channelIndex.ToString());
                             }
                             channelIndex++;
                         }
@@ -374,15 +374,15 @@ namespace BRINEZA.Unility
             {
                 //如果是值描述信号
                 //截取指定的字节数组
-                int x = int.Parse(signal.StartBit) / 8;
-                int z = int.Parse(signal.DataLength) / 8;
-                byte[] temp = new byte[z];
-                for (int c = x; c < z + x; c++)
+                int startByte = int.Parse(signal.StartBit) / 8;
+                int byteCount = int.Parse(signal.DataLength) / 8;
+                byte[] valueBytes = new byte[byteCount];
+                for (int c = startByte; c < byteCount + startByte; c++)
                 {
-                    temp[c - x] = bytes[c];
+                    valueBytes[c - startByte] = bytes[c];
                 }
                 //把字节数组转换为float
-                return BitConverter.ToSingle(temp, 0);
+                return BitConverter.ToSingle(valueBytes, 0);
             }
         }
 
@@ -403,7 +403,7 @@ namespace BRINEZA.Unility
         /// </summary>
         private ulong MirrorMsg(ulong msg)
         {
-            byte[] aarr = new byte[8] {
+            byte[] msgBytes = new byte[8] {
                 (byte)(msg),
                 (byte)(msg >> 8),
                 (byte)(msg >> 16),
@@ -413,17 +413,17 @@ namespace BRINEZA.Unility
                 (byte)(msg >> 48),
                 (byte)(msg >> 56)
             };
-            return ((UInt64)aarr[0] << 56) | ((UInt64)aarr[1] << 48) | ((UInt64)aarr[2] << 40) | ((UInt64)aarr[3] << 32)
-            | ((UInt64)aarr[4] << 24) | ((UInt64)aarr[5] << 16) | ((UInt64)aarr[6] << 8) | aarr[7];
+            return ((UInt64)msgBytes[0] << 56) | ((UInt64)msgBytes[1] << 48) | ((UInt64)msgBytes[2] << 40) | ((UInt64)msgBytes[3] << 32)
+            | ((UInt64)msgBytes[4] << 24) | ((UInt64)msgBytes[5] << 16) | ((UInt64)msgBytes[6] << 8) | msgBytes[7];
         }
 
         // 字节序为le时,获取起始位的start bits
         private byte GetStartBitLE(DBCDataStructure._Channel signal)
         {
             // 计算含有当前信号的字节数
-            byte get_startbit = (byte)(int.Parse(signal.StartBit) / 8);
+            byte startByte = (byte)(int.Parse(signal.StartBit) / 8);
             // 64 -(信号长度 + 当前字节*8 + 起始位在当前字节中剩余的位数)
-            return (byte)(64 - (int.Parse(signal.DataLength) + (8 * get_startbit) + (((8 * (get_startbit + 1)) - (int.Parse(signal.StartBit) + 1)) % 8)));
+            return (byte)(64 - (int.Parse(signal.DataLength) + (8 * startByte) + (((8 * (startByte + 1)) - (int.Parse(signal.StartBit) + 1)) % 8)));
         }
 
         /// <summary>
@@ -494,8 +494,8 @@ namespace BRINEZA.Unility
             //创建掩码
             UInt64 bit_mask = ((UInt64)1 << int.Parse(signal.DataLength)) - 1;
             //注意: 此时取出来的数据，都被填充到了Intel LE的位置上
-            if (signal.DataOrder != "0") raw_value = (UInt64)(msgdata >> int.Parse(signal.StartBit)) & bit_mask;
-            else raw_value = (UInt64)(MirrorMsg(msgdata) >> GetStartBitLE(signal)) & bit_mask;
+            if (signal.DataOrder != "0") raw_value = (msgdata >> int.Parse(signal.StartBit)) & bit_mask;
+            else raw_value = (MirrorMsg(msgdata) >> GetStartBitLE(signal)) & bit_mask;
             //一个值 * 比例因子 + 偏移 = 被加载的值
             return (raw_value * double.Parse(signal.ScalingFactor)) + double.Parse(signal.Offset);
         }
