@@ -29,14 +29,14 @@ namespace BRINEZA.Unility
         /// <returns>存放Key,Value,Description集合</returns>
         public static List<EnumberEntity> EnumToList<T>()
         {
-            List<EnumberEntity> virtualValues = new List<EnumberEntity>();
+            List<EnumberEntity> entities = new List<EnumberEntity>();
             //通过反射获取枚举的元数据集合
             Array EnumValueArray = Enum.GetValues(typeof(T));
             //遍历枚举数据集合
             foreach (var EnumValue in EnumValueArray)
             {
                 //创建EnumberEntity实体
-                EnumberEntity EnumberEntity = new EnumberEntity();
+                EnumberEntity entity = new EnumberEntity();
 
                 //如果Description属性不为空，设置，否则不设置
                 var memInfo = EnumValue.GetType().GetField(EnumValue.ToString());
@@ -45,17 +45,17 @@ namespace BRINEZA.Unility
                 if (descriptionAttributes != null && descriptionAttributes.Length > 0)
                 {
                     DescriptionAttribute descriptionAttribute = descriptionAttributes[0] as DescriptionAttribute;
-                    EnumberEntity.Description = descriptionAttribute.Description;
+                    entity.Description = descriptionAttribute.Description;
                 }
                 //设置Value
-                EnumberEntity.EnumValue = Convert.ToInt32(EnumValue);
+                entity.EnumValue = Convert.ToInt32(EnumValue);
                 //设置Key
-                EnumberEntity.EnumName = EnumValue.ToString();
+                entity.EnumName = EnumValue.ToString();
                 //添加
-                virtualValues.Add(EnumberEntity);
+                entities.Add(entity);
             }
             //返回泛型集合
-            return virtualValues;
+            return entities;
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace BRINEZA.Unility
         /// <returns>枚举对象</returns>
         public static T EnumValueToEnumObj<T>(int value)
         {
-            string Key = Enum.GetName(typeof(T), value); ;
+            string Key = Enum.GetName(typeof(T), value);
             //返回枚举值
             return EnumKeyToEnumObj<T>(Key);
         }

@@ -21,10 +21,10 @@ namespace BRINEZA.Unility
         {
             try
             {
-                Type Types = obj.GetType();
+                Type type = obj.GetType();
                 // GetProperty only finds public properties and returns null for an unknown name,
                 // which makes this line throw NullReferenceException.
-                Object? o = Types.GetProperty(FieldName).GetValue(obj, null);
+                Object? o = type.GetProperty(FieldName).GetValue(obj, null);
                 if (o == null) return null;
                 string Value = Convert.ToString(o);
                 // An empty string is returned as null, so callers cannot tell an empty value from
@@ -50,11 +50,11 @@ namespace BRINEZA.Unility
         {
             try
             {
-                Type _Type = obj.GetType();
+                Type type = obj.GetType();
                 // Convert.ChangeType needs a target type that implements IConvertible, and it
                 // parses numbers and dates with the current culture.
-                Object Result = Convert.ChangeType(Value, _Type.GetProperty(FieldName).PropertyType);//将Value转换为obj对应的属性的类型
-                _Type.GetProperty(FieldName).SetValue(obj, Result, null);//给obj的对应属性赋值
+                Object Result = Convert.ChangeType(Value, type.GetProperty(FieldName).PropertyType);//将Value转换为obj对应的属性的类型
+                type.GetProperty(FieldName).SetValue(obj, Result, null);//给obj的对应属性赋值
                 // The same instance is returned, already changed in place.
                 return obj;
             }
