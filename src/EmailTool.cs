@@ -58,23 +58,23 @@ namespace BRINEZA.Unility
                 {
                     message.CC.Add(new MailAddress(CcAddress));
                 }
-                using SmtpClient sc = new SmtpClient();
+                using SmtpClient client = new SmtpClient();
                 //465端口用隐式SSL，25端口须先STARTTLS加密，账号密码与邮件不以明文传输
                 if (NetTool.Telnet(NetTool.GetUrlIp(MailServer), 465))
                 {
-                    sc.Connect(MailServer, 465, SecureSocketOptions.SslOnConnect);
+                    client.Connect(MailServer, 465, SecureSocketOptions.SslOnConnect);
                 }
                 else
                 {
-                    sc.Connect(MailServer, 25, SecureSocketOptions.StartTls);
+                    client.Connect(MailServer, 25, SecureSocketOptions.StartTls);
                 }
                 //服务器提供认证时登录
-                if (sc.AuthenticationMechanisms.Count > 0)
+                if (client.AuthenticationMechanisms.Count > 0)
                 {
-                    sc.Authenticate(MailUserName, MailPassword);
+                    client.Authenticate(MailUserName, MailPassword);
                 }
-                sc.Send((MimeMessage)message);
-                sc.Disconnect(true);
+                client.Send((MimeMessage)message);
+                client.Disconnect(true);
                 return true;
             }
             catch (Exception ex)

@@ -56,8 +56,7 @@ namespace BRINEZA.Unility
             try
             {
                 //根据远程服务器的ip地址和端口号，获得一个终结点
-                string serviceUrl = Ip;
-                IPAddress iPAddress = IPAddress.Parse(serviceUrl);
+                IPAddress iPAddress = IPAddress.Parse(Ip);
                 IPEndPoint point = new IPEndPoint(iPAddress, Port);
                 //以终结点、寻址、流的形式、tcp协议，创建套接字对象
                 using (Socket sock = new Socket(iPAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp))
