@@ -38,8 +38,8 @@ namespace BRINEZA.Unility
             }
             // The file is loaded again on every call, and a missing file makes the Bitmap
             // constructor throw. iconSize is passed on as the icon's size in percent of the code.
-            using Bitmap BackgroundImage = new Bitmap(iconPath);
-            return qRCode.GetGraphic(pixel, darkColor, lightColor, BackgroundImage, iconSize, iconBorder, whiteBorder);
+            using Bitmap icon = new Bitmap(iconPath);
+            return qRCode.GetGraphic(pixel, darkColor, lightColor, icon, iconSize, iconBorder, whiteBorder);
         }
         /// <summary>
         /// 回归版本

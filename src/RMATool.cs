@@ -22,7 +22,7 @@ namespace BRINEZA.Unility
         /// <summary>
         /// 修剪进程内存
         /// </summary>
-        [System.Runtime.InteropServices.DllImport("psapi.dll")]
+        [DllImport("psapi.dll")]
         public static extern int EmptyWorkingSet(IntPtr hwProc);
 
         /// <summary>
