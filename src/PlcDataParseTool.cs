@@ -37,37 +37,37 @@ namespace BRINEZA.Unility
             // to the full reply. The remainder is then cut into 16-byte records, each made of four
             // 4-byte fields.
             bytes = ByteTool.BytesDispose(bytes, 74, 0);
-            List<byte[]> data1 = ByteTool.ByteListSegmentation(bytes, 16);
-            foreach (byte[] bytes1 in data1)
+            List<byte[]> records = ByteTool.ByteListSegmentation(bytes, 16);
+            foreach (byte[] record in records)
             {
-                _ACFA.dataarr list = new _ACFA.dataarr();
-                List<byte[]> data2 = ByteTool.ByteListSegmentation(bytes1, 4);
-                for (int i = 0; i < data2.Count; i++)
+                _ACFA.dataarr entry = new _ACFA.dataarr();
+                List<byte[]> fields = ByteTool.ByteListSegmentation(record, 4);
+                for (int i = 0; i < fields.Count; i++)
                 {
                     switch (i)
                     {
                         case 0:
-                            byte[] br = ByteTool.BytesDispose(data2[i], 0, 0);
+                            byte[] messageNumber = fields[i];
                             // This layout is used for every message number and text number below:
                             // byte 3, then byte 2, then bytes 0 and 1 converted together, joined
                             // by dots.
-                            list.消息编号 = $"{ByteTool.ByteToInt(br[3], false)}.{ByteTool.ByteToInt(br[2], false)}.{ByteTool.ByteToInt(new byte[] { br[0], br[1] }, false)}";
+                            entry.消息编号 = $"{ByteTool.ByteToInt(messageNumber[3], false)}.{ByteTool.ByteToInt(messageNumber[2], false)}.{ByteTool.ByteToInt(new byte[] { messageNumber[0], messageNumber[1] }, false)}";
                             break;
                         case 1:
-                            byte[] be = ByteTool.BytesDispose(data2[i], 0, 0);
-                            list.文本编号 = $"{ByteTool.ByteToInt(be[3], false)}.{ByteTool.ByteToInt(be[2], false)}.{ByteTool.ByteToInt(new byte[] { be[0], be[1] }, false)}";
+                            byte[] textNumber = fields[i];
+                            entry.文本编号 = $"{ByteTool.ByteToInt(textNumber[3], false)}.{ByteTool.ByteToInt(textNumber[2], false)}.{ByteTool.ByteToInt(new byte[] { textNumber[0], textNumber[1] }, false)}";
                             break;
                         case 2:
                             // Priority and status, in fields 2 and 3, are plain integers written
                             // as text.
-                            list.优先级 = ByteTool.ByteToInt(data2[i], false).ToString();
+                            entry.优先级 = ByteTool.ByteToInt(fields[i], false).ToString();
                             break;
                         case 3:
-                            list.消息状态 = ByteTool.ByteToInt(data2[i], false).ToString();
+                            entry.消息状态 = ByteTool.ByteToInt(fields[i], false).ToString();
                             break;
                     }
                 }
-                obj.消息详情.Add(list);
+                obj.消息详情.Add(entry);
                 // Parsing stops once the list holds as many records as the header announced, so
                 // any segments after that are ignored. If the header count is larger than the
                 // number of segments, the list comes out shorter while 消息数量 still shows the header
@@ -92,23 +92,23 @@ namespace BRINEZA.Unility
             byte[] bytes = ByteTool.StrByteToBytes(data);
             // A clear reply holds one record and has no count. Its fields start at offset 70.
             bytes = ByteTool.BytesDispose(bytes, 70, 0);
-            List<byte[]> data1 = ByteTool.ByteListSegmentation(bytes, 4);
-            for (int i = 0; i < data1.Count; i++)
+            List<byte[]> fields = ByteTool.ByteListSegmentation(bytes, 4);
+            for (int i = 0; i < fields.Count; i++)
             {
                 switch (i)
                 {
                     case 0:
-                        byte[] bytes1 = ByteTool.BytesDispose(data1[i], 0, 0);
-                        obj.消息编号 = $"{ByteTool.ByteToInt(bytes1[3], false)}.{ByteTool.ByteToInt(bytes1[2], false)}.{ByteTool.ByteToInt(new byte[] { bytes1[0], bytes1[1] }, false)}";
+                        byte[] messageNumber = fields[i];
+                        obj.消息编号 = $"{ByteTool.ByteToInt(messageNumber[3], false)}.{ByteTool.ByteToInt(messageNumber[2], false)}.{ByteTool.ByteToInt(new byte[] { messageNumber[0], messageNumber[1] }, false)}";
                         break;
                     case 1:
-                        byte[] bytes2 = ByteTool.BytesDispose(data1[i], 0, 0);
-                        obj.文本编号 = $"{ByteTool.ByteToInt(bytes2[3], false)}.{ByteTool.ByteToInt(bytes2[2], false)}.{ByteTool.ByteToInt(new byte[] { bytes2[0], bytes2[1] }, false)}";
+                        byte[] textNumber = fields[i];
+                        obj.文本编号 = $"{ByteTool.ByteToInt(textNumber[3], false)}.{ByteTool.ByteToInt(textNumber[2], false)}.{ByteTool.ByteToInt(new byte[] { textNumber[0], textNumber[1] }, false)}";
                         break;
                     case 2:
                         // Only the first three 4-byte fields are read. Any fourth field falls
                         // through the switch and is ignored, which is why _ACDI has no status.
-                        obj.优先级 = ByteTool.ByteToInt(data1[i], false).ToString();
+                        obj.优先级 = ByteTool.ByteToInt(fields[i], false).ToString();
                         break;
                 }
             }
@@ -136,35 +136,35 @@ namespace BRINEZA.Unility
             bytes = ByteTool.BytesDispose(bytes, 74, 0);
             // Statistics records are 20 bytes long: message number, text number, then the stoppage
             // count, type and duration as plain integers.
-            List<byte[]> data1 = ByteTool.ByteListSegmentation(bytes, 20);
-            foreach (byte[] bytes1 in data1)
+            List<byte[]> records = ByteTool.ByteListSegmentation(bytes, 20);
+            foreach (byte[] record in records)
             {
-                _SANA.dataarr list = new _SANA.dataarr();
-                List<byte[]> data2 = ByteTool.ByteListSegmentation(bytes1, 4);
-                for (int i = 0; i < data2.Count; i++)
+                _SANA.dataarr entry = new _SANA.dataarr();
+                List<byte[]> fields = ByteTool.ByteListSegmentation(record, 4);
+                for (int i = 0; i < fields.Count; i++)
                 {
                     switch (i)
                     {
                         case 0:
-                            byte[] bytes22 = ByteTool.BytesDispose(data2[i], 0, 0);
-                            list.消息编号 = $"{ByteTool.ByteToInt(bytes22[3], false)}.{ByteTool.ByteToInt(bytes22[2], false)}.{ByteTool.ByteToInt(new byte[] { bytes22[0], bytes22[1] }, false)}";
+                            byte[] messageNumber = fields[i];
+                            entry.消息编号 = $"{ByteTool.ByteToInt(messageNumber[3], false)}.{ByteTool.ByteToInt(messageNumber[2], false)}.{ByteTool.ByteToInt(new byte[] { messageNumber[0], messageNumber[1] }, false)}";
                             break;
                         case 1:
-                            byte[] bytes2 = ByteTool.BytesDispose(data2[i], 0, 0);
-                            list.文本编号 = $"{ByteTool.ByteToInt(bytes2[3], false)}.{ByteTool.ByteToInt(bytes2[2], false)}.{ByteTool.ByteToInt(new byte[] { bytes2[0], bytes2[1] }, false)}";
+                            byte[] textNumber = fields[i];
+                            entry.文本编号 = $"{ByteTool.ByteToInt(textNumber[3], false)}.{ByteTool.ByteToInt(textNumber[2], false)}.{ByteTool.ByteToInt(new byte[] { textNumber[0], textNumber[1] }, false)}";
                             break;
                         case 2:
-                            list.停机次数 = ByteTool.ByteToInt(data2[i], false).ToString();
+                            entry.停机次数 = ByteTool.ByteToInt(fields[i], false).ToString();
                             break;
                         case 3:
-                            list.停机类型 = ByteTool.ByteToInt(data2[i], false).ToString();
+                            entry.停机类型 = ByteTool.ByteToInt(fields[i], false).ToString();
                             break;
                         case 4:
-                            list.停机时长 = ByteTool.ByteToInt(data2[i], false).ToString();
+                            entry.停机时长 = ByteTool.ByteToInt(fields[i], false).ToString();
                             break;
                     }
                 }
-                obj.消息详情.Add(list);
+                obj.消息详情.Add(entry);
                 if (obj.消息详情.Count.Equals(Count))
                 {
                     break;
@@ -194,76 +194,76 @@ namespace BRINEZA.Unility
             // position. The two 7-byte date blocks, at record offsets 28–34 and 35–41, do not line
             // up with 4-byte fields, so cases 7 and 8 read the record array directly and ignore
             // their own chunk.
-            List<byte[]> data1 = ByteTool.ByteListSegmentation(bytes, 42);
-            foreach (byte[] bytes1 in data1)
+            List<byte[]> records = ByteTool.ByteListSegmentation(bytes, 42);
+            foreach (byte[] record in records)
             {
-                _SHIS.dataarr list = new _SHIS.dataarr();
-                List<byte[]> data2 = ByteTool.ByteListSegmentation(bytes1, 4);
-                for (int i = 0; i < data2.Count; i++)
+                _SHIS.dataarr entry = new _SHIS.dataarr();
+                List<byte[]> fields = ByteTool.ByteListSegmentation(record, 4);
+                for (int i = 0; i < fields.Count; i++)
                 {
                     switch (i)
                     {
                         case 0:
                             // Field 0 is kept as a raw integer.
-                            list.通过分析记录 = ByteTool.ByteToInt(data2[i], false).ToString();
+                            entry.通过分析记录 = ByteTool.ByteToInt(fields[i], false).ToString();
                             break;
                         case 1:
-                            byte[] bytes2 = ByteTool.BytesDispose(data2[i], 0, 0);
-                            list.消息编号 = $"{ByteTool.ByteToInt(bytes2[3], false)}.{ByteTool.ByteToInt(bytes2[2], false)}.{ByteTool.ByteToInt(new byte[] { bytes2[0], bytes2[1] }, false)}";
+                            byte[] messageNumber = fields[i];
+                            entry.消息编号 = $"{ByteTool.ByteToInt(messageNumber[3], false)}.{ByteTool.ByteToInt(messageNumber[2], false)}.{ByteTool.ByteToInt(new byte[] { messageNumber[0], messageNumber[1] }, false)}";
                             break;
                         case 2:
-                            byte[] bytes3 = ByteTool.BytesDispose(data2[i], 0, 0);
-                            list.文本编号 = $"{ByteTool.ByteToInt(bytes3[3], false)}.{ByteTool.ByteToInt(bytes3[2], false)}.{ByteTool.ByteToInt(new byte[] { bytes3[0], bytes3[1] }, false)}";
+                            byte[] textNumber = fields[i];
+                            entry.文本编号 = $"{ByteTool.ByteToInt(textNumber[3], false)}.{ByteTool.ByteToInt(textNumber[2], false)}.{ByteTool.ByteToInt(new byte[] { textNumber[0], textNumber[1] }, false)}";
                             break;
                         case 3:
                             // Fields 3 and 4 are seconds counted from 1970-01-01. The fixed 28800
                             // seconds shifts the result by eight hours, so a raw value of 0 prints
                             // as 08:00:00 on that day.
-                            DateTime SpTime = DateTime.Parse("1970-01-01 00:00:00").AddSeconds(ByteTool.ByteToInt(data2[i], false));
-                            SpTime = SpTime.AddSeconds(28800);//Plc时间转本地时间差
-                            list.开始时间 = SpTime.ToString("yyyy-MM-dd HH:mm:ss");
+                            DateTime startTime = DateTime.Parse("1970-01-01 00:00:00").AddSeconds(ByteTool.ByteToInt(fields[i], false));
+                            startTime = startTime.AddSeconds(28800);//Plc时间转本地时间差
+                            entry.开始时间 = startTime.ToString("yyyy-MM-dd HH:mm:ss");
                             break;
                         case 4:
-                            DateTime SpTime1 = DateTime.Parse("1970-01-01 00:00:00").AddSeconds(ByteTool.ByteToInt(data2[i], false));
-                            SpTime1 = SpTime1.AddSeconds(28800);//Plc时间转本地时间差
-                            list.结束时间 = SpTime1.ToString("yyyy-MM-dd HH:mm:ss");
+                            DateTime endTime = DateTime.Parse("1970-01-01 00:00:00").AddSeconds(ByteTool.ByteToInt(fields[i], false));
+                            endTime = endTime.AddSeconds(28800);//Plc时间转本地时间差
+                            entry.结束时间 = endTime.ToString("yyyy-MM-dd HH:mm:ss");
                             break;
                         case 5:
                             // Duration and stoppage number are raw integers, with no unit
                             // conversion.
-                            list.停机时长 = ByteTool.ByteToInt(data2[i], false).ToString();
+                            entry.停机时长 = ByteTool.ByteToInt(fields[i], false).ToString();
                             break;
                         case 6:
-                            list.停机编号 = ByteTool.ByteToInt(data2[i], false).ToString();
+                            entry.停机编号 = ByteTool.ByteToInt(fields[i], false).ToString();
                             break;
                         case 7:
                             // Day and month take one byte each. The year spans two bytes; hour,
                             // minute and second take one byte each.
-                            int day = ByteTool.ByteToInt(bytes1[28], false);
-                            int month = ByteTool.ByteToInt(bytes1[29], false);
-                            int year = ByteTool.ByteToInt(new byte[] { bytes1[30], bytes1[31] }, false);
+                            int day = ByteTool.ByteToInt(record[28], false);
+                            int month = ByteTool.ByteToInt(record[29], false);
+                            int year = ByteTool.ByteToInt(new byte[] { record[30], record[31] }, false);
 
-                            int hour = ByteTool.ByteToInt(bytes1[32], false);
-                            int minute = ByteTool.ByteToInt(bytes1[33], false);
-                            int second = ByteTool.ByteToInt(bytes1[34], false);
+                            int hour = ByteTool.ByteToInt(record[32], false);
+                            int minute = ByteTool.ByteToInt(record[33], false);
+                            int second = ByteTool.ByteToInt(record[34], false);
                             // The parts are not zero-padded, so hour 8, minute 3 and second 9 come
                             // out as 8:3:9, unlike the fixed format used by fields 3 and 4.
-                            list.详情开始时间 = $"{year}-{month}-{day} {hour}:{minute}:{second}";
+                            entry.详情开始时间 = $"{year}-{month}-{day} {hour}:{minute}:{second}";
                             break;
                         case 8:
-                            int day1 = ByteTool.ByteToInt(bytes1[35], false);
-                            int month1 = ByteTool.ByteToInt(bytes1[36], false);
-                            int year1 = ByteTool.ByteToInt(new byte[] { bytes1[37], bytes1[38] }, false);
+                            int day1 = ByteTool.ByteToInt(record[35], false);
+                            int month1 = ByteTool.ByteToInt(record[36], false);
+                            int year1 = ByteTool.ByteToInt(new byte[] { record[37], record[38] }, false);
 
-                            int hour1 = ByteTool.ByteToInt(bytes1[39], false);
-                            int minute1 = ByteTool.ByteToInt(bytes1[40], false);
-                            int second1 = ByteTool.ByteToInt(bytes1[41], false);
-                            list.详情结束时间 = $"{year1}-{month1}-{day1} {hour1}:{minute1}:{second1}";
+                            int hour1 = ByteTool.ByteToInt(record[39], false);
+                            int minute1 = ByteTool.ByteToInt(record[40], false);
+                            int second1 = ByteTool.ByteToInt(record[41], false);
+                            entry.详情结束时间 = $"{year1}-{month1}-{day1} {hour1}:{minute1}:{second1}";
                             break;
                     }
 
                 }
-                obj.消息详情.Add(list);
+                obj.消息详情.Add(entry);
                 if (obj.消息详情.Count.Equals(Count))
                 {
                     break;
@@ -290,50 +290,49 @@ namespace BRINEZA.Unility
             // holds four 8-byte shifts, and each shift's two 4-byte halves are its start and end
             // in seconds, shown as hours by SecondToHour.
             bytes = ByteTool.BytesDispose(bytes, 297, 0);
-            List<byte[]> data1 = ByteTool.ByteListSegmentation(bytes, 32);
+            List<byte[]> records = ByteTool.ByteListSegmentation(bytes, 32);
             List<byte[]> split;
             int DayStart;
             int DayEnd;
             string[] conversion = { "7", "1", "2", "3", "4", "5", "6" };
-            // DayOfWeek counts Sunday as 0, so the table maps Monday to 1 and Sunday to 7. The
-            // ToString and Convert calls only round-trip that 0–6 index; for example, Saturday
-            // gives index 6 and label 6.
-            string weekday = conversion[Convert.ToInt32(((int)DateTime.Now.DayOfWeek).ToString("d"))].ToString();
+            // DayOfWeek counts Sunday as 0, so the table maps Monday to 1 and Sunday to 7; for
+            // example, Saturday gives index 6 and label 6.
+            string weekday = conversion[(int)DateTime.Now.DayOfWeek];
             int weekdayCount = int.Parse(weekday);
 
-            foreach (byte[] bytes1 in data1)
+            foreach (byte[] record in records)
             {
-                _SHFT.dataarr list = new _SHFT.dataarr();
-                List<byte[]> data2 = ByteTool.ByteListSegmentation(bytes1, 8);
-                for (int i = 0; i < data2.Count; i++)
+                _SHFT.dataarr entry = new _SHFT.dataarr();
+                List<byte[]> fields = ByteTool.ByteListSegmentation(record, 8);
+                for (int i = 0; i < fields.Count; i++)
                 {
                     switch (i)
                     {
                         case 0:
-                            split = ByteTool.ByteListSegmentation(data2[i], 4);
+                            split = ByteTool.ByteListSegmentation(fields[i], 4);
                             DayStart = ByteTool.ByteToInt(split[0], false);
                             DayEnd = ByteTool.ByteToInt(split[1], false);
                             // Minutes are dropped from the display: a shift from 30600 to 59400
                             // seconds reads as 8 - 16 点.
-                            list.第一班时间 = SecondToHour(DayStart) + "  -  " + SecondToHour(DayEnd) + " 点";
+                            entry.第一班时间 = SecondToHour(DayStart) + "  -  " + SecondToHour(DayEnd) + " 点";
                             break;
                         case 1:
-                            split = ByteTool.ByteListSegmentation(data2[i], 4);
+                            split = ByteTool.ByteListSegmentation(fields[i], 4);
                             DayStart = ByteTool.ByteToInt(split[0], false);
                             DayEnd = ByteTool.ByteToInt(split[1], false);
-                            list.第二班时间 = SecondToHour(DayStart) + "  -  " + SecondToHour(DayEnd) + " 点";
+                            entry.第二班时间 = SecondToHour(DayStart) + "  -  " + SecondToHour(DayEnd) + " 点";
                             break;
                         case 2:
-                            split = ByteTool.ByteListSegmentation(data2[i], 4);
+                            split = ByteTool.ByteListSegmentation(fields[i], 4);
                             DayStart = ByteTool.ByteToInt(split[0], false);
                             DayEnd = ByteTool.ByteToInt(split[1], false);
-                            list.第三班时间 = SecondToHour(DayStart) + " - " + SecondToHour(DayEnd) + " 点";
+                            entry.第三班时间 = SecondToHour(DayStart) + " - " + SecondToHour(DayEnd) + " 点";
                             break;
                         case 3:
-                            split = ByteTool.ByteListSegmentation(data2[i], 4);
+                            split = ByteTool.ByteListSegmentation(fields[i], 4);
                             DayStart = ByteTool.ByteToInt(split[0], false);
                             DayEnd = ByteTool.ByteToInt(split[1], false);
-                            list.第四班时间 = SecondToHour(DayStart) + " - " + SecondToHour(DayEnd) + " 点";
+                            entry.第四班时间 = SecondToHour(DayStart) + " - " + SecondToHour(DayEnd) + " 点";
                             break;
                     }
                 }
@@ -344,8 +343,8 @@ namespace BRINEZA.Unility
                 {
                     weekdayCount = 1;
                 }
-                list.星期 = weekdayCount++.ToString();
-                obj.班次.Add(list);
+                entry.星期 = weekdayCount++.ToString();
+                obj.班次.Add(entry);
             }
             return JsonTool.JsonEntityToString(obj);
         }
@@ -362,7 +361,7 @@ namespace BRINEZA.Unility
             int M = 0;
             int S = 0;
 
-            S = System.Convert.ToInt32(time);
+            S = Convert.ToInt32(time);
 
             if (S >= 60)
             {
