@@ -37,15 +37,15 @@ namespace BRINEZA.Unility
         /// <summary>
         /// 配置读写锁
         /// </summary>
-        private static object Socket_Lock = new object();
+        private static object Config_Lock = new object();
         /// <summary>
         /// 配置文件夹路径
         /// </summary>
-        private static string FuPath = AppDomain.CurrentDomain.BaseDirectory + "config";
+        private static string ConfigFolder = AppDomain.CurrentDomain.BaseDirectory + "config";
         /// <summary>
         /// 配置文件路径
         /// </summary>
-        private static string Path = FuPath + "\\SocketConfig.json";
+        private static string ConfigPath = ConfigFolder + "\\SocketConfig.json";
         /// <summary>
         /// 语音合成对象
         /// </summary>
@@ -53,7 +53,7 @@ namespace BRINEZA.Unility
         /// <summary>
         /// 是否已初始化
         /// </summary>
-        private static bool bInitialed = false;
+        private static bool initialized = false;
         /// <summary>
         /// 语音播放配置数据对象
         /// </summary>
@@ -68,34 +68,33 @@ namespace BRINEZA.Unility
             // yields null.
             get
             {
-                lock (Socket_Lock)
+                lock (Config_Lock)
                 {
                     try
                     {
                         if (configData != null)
                             return configData;
-                        if (File.Exists(Path))
+                        if (File.Exists(ConfigPath))
                         {
                             // The parsed object is returned without being stored in configData, so
                             // every read while the file exists parses the file again.
-                            return JsonTool.StringToJsonEntity<config>(FileTool.FileToString(Path));
+                            return JsonTool.StringToJsonEntity<config>(FileTool.FileToString(ConfigPath));
                         }
                         else
                         {
                             //判断config文件夹是否存在
-                            if (!Directory.Exists(FuPath))
+                            if (!Directory.Exists(ConfigFolder))
                             {
-                                Directory.CreateDirectory(FuPath);//不存在，则创建config文件夹
+                                Directory.CreateDirectory(ConfigFolder);//不存在，则创建config文件夹
                             }
                             //生成默认配置
                             string voicelist = string.Empty;
                             // Builds a comma-separated list of the names of enabled voices, for
                             // example "A,B", to store as voicelist.
-                            System.Collections.ObjectModel.ReadOnlyCollection<InstalledVoice> listInstalledVoice = synth.GetInstalledVoices();
-                            foreach (InstalledVoice voice in listInstalledVoice)
+                            ReadOnlyCollection<InstalledVoice> installedVoices = synth.GetInstalledVoices();
+                            foreach (InstalledVoice voice in installedVoices)
                             {
                                 if (voice.VoiceInfo.Name != null
-                                    && voice.VoiceInfo.Name != null
                                     && voice.Enabled)
                                 {
                                     // The separator goes only between names, so the list has no
@@ -117,7 +116,7 @@ namespace BRINEZA.Unility
                             };
                             // The defaults are written before caching, so the next start reads
                             // them from the file.
-                            FileTool.StringToFile(Path, JsonTool.JsonEntityToString(conf));
+                            FileTool.StringToFile(ConfigPath, JsonTool.JsonEntityToString(conf));
                             configData = conf;
                             return conf;
                         }
@@ -131,10 +130,10 @@ namespace BRINEZA.Unility
             }
             set
             {
-                lock (Socket_Lock)
+                lock (Config_Lock)
                 {
                     // Only the file is written. The cached configData is left unchanged.
-                    FileTool.StringToFile(Path, JsonTool.JsonEntityToString(value));
+                    FileTool.StringToFile(ConfigPath, JsonTool.JsonEntityToString(value));
                 }
             }
         }
@@ -145,7 +144,7 @@ namespace BRINEZA.Unility
         {
             try
             {
-                if (!bInitialed)
+                if (!initialized)
                 {
                     // Runs only until setup succeeds. If ConfigData is null or SelectVoice rejects
                     // the name, the exception lands in the catch and Init returns false, so the
@@ -162,7 +161,7 @@ namespace BRINEZA.Unility
                     synth.SpeakAsync("语音初始化正常!");
                     // The flag is set only after every setting has been applied, and StopPlaySound
                     // and PlaySound refuse to work until it is true.
-                    bInitialed = true;
+                    initialized = true;
                 }
                 return true;
             }
@@ -223,7 +222,7 @@ namespace BRINEZA.Unility
         private static int StopPlaySound()
         {
             // Returns -1 before setup, 0 on success and -2 when cancellation throws.
-            if (!bInitialed)
+            if (!initialized)
             {
                 return -1;
             }
@@ -241,12 +240,12 @@ namespace BRINEZA.Unility
         /// <summary>
         /// 播放声音
         /// </summary>
-        /// <param name="i_s_text">语音文本</param>
-        /// <param name="i_is_error">是否是报错</param>
+        /// <param name="text">语音文本</param>
+        /// <param name="isError">是否是报错</param>
         /// <returns>播放成功返回0，失败返回负数</returns>
-        private static int PlaySound(string i_s_text, bool i_is_error)
+        private static int PlaySound(string text, bool isError)
         {
-            if (!bInitialed)
+            if (!initialized)
             {
                 return -1;
             }
@@ -254,7 +253,7 @@ namespace BRINEZA.Unility
             {
                 // Queues the text and returns at once without waiting for speech to finish, so 0
                 // means queued rather than spoken.
-                synth.SpeakAsync(i_s_text);
+                synth.SpeakAsync(text);
                 return 0;
             }
             catch (Exception e)
