@@ -137,9 +137,9 @@ namespace BRINEZA.Unility
                         }
                     }
                     #endregion
-                    using (FileStream write = File.OpenWrite(createPath))
+                    using (FileStream stream = File.OpenWrite(createPath))
                     {
-                        workbook.Write(write, false);
+                        workbook.Write(stream, false);
                     }
 
                     return (true, "导出成功");
@@ -238,10 +238,10 @@ namespace BRINEZA.Unility
                 switch (headlineType)
                 {
                     case HeadlineType.Name:
-                        dataColumn = new DataColumn(dataGridView.Columns[i].Name.ToString());
+                        dataColumn = new DataColumn(dataGridView.Columns[i].Name);
                         break;
                     case HeadlineType.HeaderText:
-                        dataColumn = new DataColumn(dataGridView.Columns[i].HeaderText.ToString());
+                        dataColumn = new DataColumn(dataGridView.Columns[i].HeaderText);
                         break;
                 }
                 dataTable.Columns.Add(dataColumn);
@@ -678,8 +678,7 @@ namespace BRINEZA.Unility
         public static double SLOPE(double[] yArray, double[] xArray)
         {
             var newCount = (yArray.Length + xArray.Length) / 2;
-            var start = 0;
-            var skipElements = yArray.Length - start - newCount;
+            var skipElements = yArray.Length - newCount;
             var ysubset = yArray.Skip(skipElements).Take(newCount);
             var xsubset = xArray.Skip(skipElements).Take(newCount);
             var data = xsubset.Zip(ysubset, (x, y) => new { x, y });
@@ -875,13 +874,7 @@ namespace BRINEZA.Unility
                 ylnNum[i] = Math.Log(y[i]);  //取底为e的对数
             }
             k = Linear(ylnNum, x);
-            for (int i = 0; i < k.Length; i++)
-            {
-                if (i == 0)
-                {
-                    k[i] = Math.Exp(k[i]);  //求b
-                }
-            }
+            k[0] = Math.Exp(k[0]);  //求b
 
             return k;
         }
@@ -900,17 +893,13 @@ namespace BRINEZA.Unility
             double meanB = 0.0;
             double varA = 0.0;
             double varB = 0.0;
-            int n = 0;
 
             using (var enumeratorA = dataA.GetEnumerator())
             using (var enumeratorB = dataB.GetEnumerator())
             {
                 while (enumeratorA.MoveNext())
                 {
-                    if (!enumeratorB.MoveNext())
-                    {
-                    }
-                    n++;
+                    enumeratorB.MoveNext();
 
                     var currentA = enumeratorA.Current;
                     var currentB = enumeratorB.Current;
@@ -934,8 +923,6 @@ namespace BRINEZA.Unility
 
             return r2;
         }
-        #region 1
-
         #region 算法
 
         /// <summary>
@@ -1002,17 +989,8 @@ namespace BRINEZA.Unility
         private static double[] Get_Value(double[,] guass, int count)//最小二乘法获得的数组表
         {
             double[] output = new double[count];
-            double[,] test = new double[count, count];
 
-            for (int i = 0; i < count; i++)
-            {
-                for (int j = 0; j < count; j++)
-                    test[i, j] = guass[i, j];
-            }
-
-            if (test.Rank < guass.Rank)
-                return null;
-            if (Enumerable.Range(0, count).Count(i => test[i, i] != 0) < count - 1)
+            if (Enumerable.Range(0, count).Count(i => guass[i, i] != 0) < count - 1)
             {
                 return null;
             }
@@ -1094,8 +1072,6 @@ namespace BRINEZA.Unility
             return sum;
         }
 
-
-        #endregion
 
         #endregion
         #endregion
