@@ -238,10 +238,10 @@ namespace BRINEZA.Unility
                 switch (headlineType)
                 {
                     case HeadlineType.Name:
-                        dataColumn = new DataColumn(dataGridView.Columns[i].Name);
+                        dataColumn = new DataColumn(dataGridView.Columns[i].Name.ToString());
                         break;
                     case HeadlineType.HeaderText:
-                        dataColumn = new DataColumn(dataGridView.Columns[i].HeaderText);
+                        dataColumn = new DataColumn(dataGridView.Columns[i].HeaderText.ToString());
                         break;
                 }
                 dataTable.Columns.Add(dataColumn);
